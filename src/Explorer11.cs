@@ -435,7 +435,7 @@ public class Explorer11 : CandyBase {
 		}
 	}
 	
-	public void OpenStore(CandySliceButton button) {
+	public void OpenStore(CandySliceButton button = null) {
 		StartCoroutine("OpenStoreCoroutine");
 	}
 	

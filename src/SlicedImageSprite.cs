@@ -1,0 +1,89 @@
+using System;
+using UnityEngine;
+
+/// <summary>
+/// One tile of a level's picture. row and column are its home cell, positionRow and positionColumn
+/// the cell it stands in. A revealed tile is locked in place and shows a lock.
+/// </summary>
+public class SlicedImageSprite : FContainer {
+	private FSprite _slice;
+	private FSprite _dropSignifier;
+	private FSprite _revealedSignifier;
+	private FSprite _shimmer;
+	private bool _isRevealed;
+	
+	public SlicedImageSprite(int level, int row, int column) {
+		this.row = row;
+		this.column = column;
+		positionRow = row;
+		positionColumn = column;
+		
+		_slice = new FSprite(SlicedImageAtlas.ElementName(level, row, column));
+		AddChild(_slice);
+		
+		_dropSignifier = new FSprite("Futile_White");
+		_dropSignifier.width = _slice.width;
+		_dropSignifier.height = _slice.height;
+		_dropSignifier.alpha = 0.0f;
+		AddChild(_dropSignifier);
+		
+		_revealedSignifier = new FSprite("GAME_revealedLock");
+		_revealedSignifier.alpha = 0.0f;
+		AddChild(_revealedSignifier);
+		
+		_shimmer = new FSprite("Futile_White");
+		_shimmer.width = _slice.width;
+		_shimmer.height = _slice.height;
+		_shimmer.alpha = 0.0f;
+		AddChild(_shimmer);
+	}
+	
+	public int row { get; private set; }
+	public int column { get; private set; }
+	public int positionRow { get; set; }
+	public int positionColumn { get; set; }
+	public bool isRevealed { get { return _isRevealed; } }
+	public float width { get { return _slice.width; } }
+	public float height { get { return _slice.height; } }
+	
+	public bool IsCorrect() {
+		return positionRow == row && positionColumn == column;
+	}
+	
+	public bool WasHit(Vector2 point) {
+		Vector2 localPoint = GlobalToLocal(point);
+		return Math.Abs(localPoint.x) <= width / 2.0f && Math.Abs(localPoint.y) <= height / 2.0f;
+	}
+	
+	/// <summary>A short flash, when a locked tile is touched.</summary>
+	public void Shimmer() {
+		_shimmer.alpha = 0.8f;
+		Go.to(_shimmer, 0.3f, new GoTweenConfig().floatProp("alpha", 0.0f));
+	}
+	
+	/// <summary>
+	/// Locks the tile. A fresh reveal drops the lock in and, once it lands, gives touch back, which
+	/// the Reveal One lifeline took away; a restored game shows it at once.
+	/// </summary>
+	public void OverlayRevealedSignifier(bool revealed, bool animate) {
+		_isRevealed = revealed;
+		_revealedSignifier.scale = 1.0f;
+		_revealedSignifier.alpha = revealed ? 1.0f : 0.0f;
+		if (revealed && animate) {
+			_revealedSignifier.MoveToFront();
+			_revealedSignifier.scale = 3.0f;
+			_revealedSignifier.alpha = 0.0f;
+			GoTweenConfig lockConfig = new GoTweenConfig().floatProp("scale", 1.0f).floatProp("alpha", 1.0f);
+			lockConfig.onComplete(delegate(AbstractGoTween abt) {
+				FTouchManager.isEnabled = true;
+			});
+			Go.to(_revealedSignifier, 0.5f, lockConfig);
+			CandySoundManager.PlaySound(((Explorer11) CandyBase.instance).sliceRevealedSound.name);
+		}
+	}
+	
+	/// <summary>Marks the tile a drag would drop on.</summary>
+	public void OverlayDropSignifier(bool show) {
+		_dropSignifier.alpha = show ? 0.4f : 0.0f;
+	}
+}
