@@ -23,6 +23,8 @@ public static class Host {
 	/// <summary>Starts the game as the engine does; its progress is saved in saveFolder.</summary>
 	public static Explorer11 Launch(string saveFolder, int seed) {
 		Engine.Reset(saveFolder, SCREEN_WIDTH, SCREEN_HEIGHT, seed);
+		// A new run of the app: the dialogs of an earlier one are gone.
+		Phone.dialogs.Clear();
 
 		Explorer11 game = new Explorer11();
 		// The sounds are missing: each is a blank clip named after its field.

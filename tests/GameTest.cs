@@ -44,7 +44,7 @@ public abstract class GameTest : IDisposable {
 	/// <summary>Taps the last-drawn thing of that name or text.</summary>
 	protected static void Tap(string name) {
 		List<FSeen> items = Seen(name);
-		Assert.True(items.Count > 0, name + " is not on the screen:\n" + Futile.Printout());
+		Assert.True(items.Count > 0, name + " is not on the screen:\n" + Futile.Printout() + string.Join("\n", Phone.said));
 		Host.Tap(items[items.Count - 1].x, items[items.Count - 1].y);
 	}
 

@@ -1,0 +1,110 @@
+using System;
+using System.Linq;
+using Xunit;
+
+public class LifelineTests : GameTest {
+	static int Points() {
+		return int.Parse(Futile.Seen().Last(item => item.kind == "label" && item.y > 330 && item.x < -300).name.Trim('"'));
+	}
+
+	static int CorrectTiles() {
+		return Tiles().Count(tile => IsHome(tile));
+	}
+
+	/// <summary>Whether a tile stands in its own cell, read from where the tiles are drawn.</summary>
+	static bool IsHome(FSeen tile) {
+		double[] columns = Tiles().Select(item => Math.Round(item.x)).Distinct().OrderBy(x => x).ToArray();
+		double[] rows = Tiles().Select(item => Math.Round(item.y)).Distinct().OrderByDescending(y => y).ToArray();
+		return tile.name.EndsWith("_" + Array.IndexOf(rows, Math.Round(tile.y)) + "_" + Array.IndexOf(columns, Math.Round(tile.x)));
+	}
+
+	void PlayLevelFour() {
+		CryptoPlayerPrefs.SetInt("levelCurrent", 4);
+		CryptoPlayerPrefs.SetLong("candyStoreLastOfferTimeStamp", DateTime.Now.ToFileTimeUtc());
+		CryptoPlayerPrefs.Save();
+		Launch();
+		OpenLevelStart();
+		StartLevel();
+	}
+
+	[Fact]
+	public void MoreTimeAddsAQuarterOfTheTimeButNotPastFull() {
+		OpenLevelStart();
+		StartLevel();
+		Wait(20);
+		int points = Points();
+		Tap("More\\nTime");
+		Assert.InRange(Points(), points + 240, points + 250);
+		Assert.Equal(5, Count(LifelineType.MoreTime));
+		Tap("More\\nTime");
+		Assert.Equal(1000, Points());
+		Assert.Equal(4, Count(LifelineType.MoreTime));
+	}
+
+	[Fact]
+	public void RevealOneLocksOneMisplacedTileInItsCell() {
+		PlayLevelFour();
+		int correct = CorrectTiles();
+		Tap("Reveal\\nOne");
+		Wait(1);
+		Assert.True(CorrectTiles() > correct);
+		FSeen locked = Seen("GAME_revealedLock").Single();
+		Assert.True(IsHome(Tiles().Single(tile => tile.x == locked.x && tile.y == locked.y)));
+		Assert.Equal(3, Count(LifelineType.RevealOne));
+	}
+
+	[Fact]
+	public void SneakPeekShowsThePictureForASecondThenPutsTheTilesBack() {
+		PlayLevelFour();
+		string layout = string.Join(",", Tiles().OrderBy(tile => tile.name).Select(tile => tile.x + ":" + tile.y));
+		Tap("Sneak\\nPeek");
+		Wait(0.3f);
+		Assert.Equal(9, CorrectTiles());
+		Wait(1.5f);
+		Assert.Equal(layout, string.Join(",", Tiles().OrderBy(tile => tile.name).Select(tile => tile.x + ":" + tile.y)));
+		Assert.Equal(3, Count(LifelineType.SneakPeek));
+	}
+
+	[Fact]
+	public void SkipLevelPutsEveryTileInItsCellAndWinsTheLevel() {
+		OpenLevelStart();
+		StartLevel();
+		Tap("Skip\\nLevel");
+		Wait(1.5f);
+		Assert.Equal(4, CorrectTiles());
+		Assert.True(Shows("GAME_gameWinGraphic"));
+		Assert.Equal(2, Saved("levelCurrent"));
+		Assert.Equal(0, Count(LifelineType.SkipLevel));
+	}
+
+	[Fact]
+	public void ALifelineWithNoneLeftOpensTheStore() {
+		CryptoPlayerPrefs.SetInt("Skip LevelCOUNT", 0);
+		CryptoPlayerPrefs.SetInt("lifelineChecksum", 14 * 14);
+		CryptoPlayerPrefs.Save();
+		Launch();
+		OpenLevelStart();
+		StartLevel();
+		Tap("Skip\\nLevel");
+		Wait(1);
+		Assert.True(Shows("Your Lifelines:"));
+		Assert.True(game.gameScene.isPaused);
+		Assert.Equal(1, Saved("levelCurrent"));
+	}
+
+	[Fact]
+	public void CountsEditedWithoutTheirChecksumAreAllResetAndNothingIsUsed() {
+		OpenLevelStart();
+		StartLevel();
+		CryptoPlayerPrefs.SetInt("More TimeCOUNT", 50);
+		Wait(10);
+		int points = Points();
+		Tap("More\\nTime");
+		Assert.InRange(Points(), points - 5, points);
+		foreach (LifelineType type in Enum.GetValues(typeof(LifelineType))) {
+			Assert.Equal(0, Count(type));
+		}
+		Assert.Equal(0, Saved("lifelineChecksum"));
+		Assert.False(Shows("Your Lifelines:"));
+	}
+}
