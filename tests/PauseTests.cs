@@ -1,0 +1,68 @@
+using System;
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+public class PauseTests : GameTest {
+	static int Points() {
+		return int.Parse(Futile.Seen().Last(item => item.kind == "label" && item.y > 330 && item.x < -300).name.Trim('"'));
+	}
+
+	static string Layout() {
+		return string.Join(",", Tiles().OrderBy(tile => tile.name).Select(tile => tile.x + ":" + tile.y));
+	}
+
+	[Fact]
+	public void ThePauseButtonStopsTheTimerAndCoversThePictureUntilResumed() {
+		OpenLevelStart();
+		StartLevel();
+		Tap("II");
+		Wait(0.5f);
+		int points = Points();
+		Assert.True(Shows("Paused") && Shows("GAME_latex"));
+		Wait(5);
+		Assert.Equal(points, Points());
+		Tap("Resume");
+		Wait(1.5f);
+		Assert.False(Shows("Paused") || Shows("GAME_latex"));
+		Assert.InRange(Points(), points - 20, points - 5);
+	}
+
+	[Fact]
+	public void TheBackKeyAndTheBackgroundPauseTheGame() {
+		OpenLevelStart();
+		StartLevel();
+		Host.Do("back");
+		Assert.True(game.gameScene.isPaused && Shows("Paused"));
+		Host.Do("back");
+		Wait(1);
+		Assert.False(game.gameScene.isPaused || Shows("Paused"));
+		Host.Do("leave");
+		Host.Do("return");
+		Assert.True(game.gameScene.isPaused && Shows("Paused"));
+	}
+
+	[Fact]
+	public void ALevelLeftMidwayComesBackAsItWasAfterARestart() {
+		CryptoPlayerPrefs.SetInt("levelCurrent", 4);
+		CryptoPlayerPrefs.SetLong("candyStoreLastOfferTimeStamp", DateTime.Now.ToFileTimeUtc());
+		CryptoPlayerPrefs.Save();
+		Launch();
+		OpenLevelStart();
+		StartLevel();
+		Tap("Reveal\\nOne");
+		Wait(10);
+		string layout = Layout();
+		FSeen locked = Seen("GAME_revealedLock").Single();
+		Host.Do("leave");
+		int points = Points();
+
+		Launch();
+		OpenLevelStart();
+		StartLevel();
+		Assert.Equal(layout, Layout());
+		Assert.Equal(locked.x, Seen("GAME_revealedLock").Single().x);
+		Assert.InRange(Points(), points - 50, points);
+		Assert.Equal(1, game.gameScene.lifelinesUsed[LifelineType.RevealOne]);
+	}
+}
