@@ -848,10 +848,6 @@ public class GameScene : CandyScene, FSingleTouchableInterface {
 				}
 			}
 			
-			if (currentLevel == ((Explorer11) CandyBase.instance).totalLevels) {
-				CryptoPlayerPrefs.SetInt("userReachedEndOfGameAlready", 1);
-			}
-			
 			CryptoPlayerPrefs.Save();
 			
 			_darkOverlaySprite.MoveToFront();
