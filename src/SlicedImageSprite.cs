@@ -21,21 +21,23 @@ public class SlicedImageSprite : FContainer {
 		_slice = new FSprite(SlicedImageAtlas.ElementName(level, row, column));
 		AddChild(_slice);
 		
-		_dropSignifier = new FSprite("Futile_White");
-		_dropSignifier.width = _slice.width;
-		_dropSignifier.height = _slice.height;
-		_dropSignifier.alpha = 0.0f;
-		AddChild(_dropSignifier);
+		_dropSignifier = AddHiddenOverlay();
 		
 		_revealedSignifier = new FSprite("GAME_revealedLock");
 		_revealedSignifier.alpha = 0.0f;
 		AddChild(_revealedSignifier);
 		
-		_shimmer = new FSprite("Futile_White");
-		_shimmer.width = _slice.width;
-		_shimmer.height = _slice.height;
-		_shimmer.alpha = 0.0f;
-		AddChild(_shimmer);
+		_shimmer = AddHiddenOverlay();
+	}
+	
+	/// <summary>A white sprite over the whole tile, not shown yet.</summary>
+	private FSprite AddHiddenOverlay() {
+		FSprite overlay = new FSprite("Futile_White");
+		overlay.width = _slice.width;
+		overlay.height = _slice.height;
+		overlay.alpha = 0.0f;
+		AddChild(overlay);
+		return overlay;
 	}
 	
 	public int row { get; private set; }

@@ -3,11 +3,7 @@ using Xunit;
 
 public class AdsAndBonusTests : GameTest {
 	void AtLevelStart(int level, int highestBeaten) {
-		CryptoPlayerPrefs.SetInt("levelCurrent", level);
-		CryptoPlayerPrefs.SetInt("levelHighestBeaten", highestBeaten);
-		CryptoPlayerPrefs.SetLong("candyStoreLastOfferTimeStamp", DateTime.Now.ToFileTimeUtc());
-		CryptoPlayerPrefs.Save();
-		Launch();
+		LaunchAtLevel(level, highestBeaten);
 		OpenLevelStart();
 	}
 

@@ -5,10 +5,7 @@ using Xunit;
 public class EndAndBackTests : GameTest {
 	[Fact]
 	public void BeatingTheLastLevelSaysStayTunedCongratulatesOnceAndOffersTheSisterGame() {
-		CryptoPlayerPrefs.SetInt("levelCurrent", 300);
-		CryptoPlayerPrefs.SetLong("candyStoreLastOfferTimeStamp", DateTime.Now.ToFileTimeUtc());
-		CryptoPlayerPrefs.Save();
-		Launch();
+		LaunchAtLevel(300);
 		OpenLevelStart();
 		StartLevel();
 		Tap("Skip\\nLevel");

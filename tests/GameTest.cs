@@ -29,6 +29,15 @@ public abstract class GameTest : IDisposable {
 		Wait(0.5f);
 	}
 
+	/// <summary>A new run with progress saved at that level, and today's daily bonus already offered.</summary>
+	protected void LaunchAtLevel(int level, int highestBeaten = 0) {
+		CryptoPlayerPrefs.SetInt("levelCurrent", level);
+		CryptoPlayerPrefs.SetInt("levelHighestBeaten", highestBeaten);
+		CryptoPlayerPrefs.SetLong("candyStoreLastOfferTimeStamp", DateTime.Now.ToFileTimeUtc());
+		CryptoPlayerPrefs.Save();
+		Launch();
+	}
+
 	protected static void Wait(float seconds) {
 		Engine.Run(seconds);
 	}
@@ -77,18 +86,39 @@ public abstract class GameTest : IDisposable {
 		return Futile.Seen().FindAll(item => item.name.StartsWith("pic"));
 	}
 
+	/// <summary>The centres of the grid's columns, left to right, and of its rows, top to bottom.</summary>
+	static void Grid(List<FSeen> tiles, out List<double> columns, out List<double> rows) {
+		columns = tiles.Select(tile => Math.Round(tile.x)).Distinct().OrderBy(x => x).ToList();
+		rows = tiles.Select(tile => Math.Round(tile.y)).Distinct().OrderByDescending(y => y).ToList();
+	}
+
+	/// <summary>The cell each tile stands in ("_row_column"), by tile name, read from where the tiles are drawn.</summary>
+	protected static Dictionary<string, string> Cells() {
+		List<double> columns, rows;
+		Grid(Tiles(), out columns, out rows);
+		return Tiles().ToDictionary(tile => tile.name, tile => "_" + rows.IndexOf(Math.Round(tile.y)) + "_" + columns.IndexOf(Math.Round(tile.x)));
+	}
+
+	protected static int CorrectTiles() {
+		return Cells().Count(cell => cell.Key.EndsWith(cell.Value));
+	}
+
+	/// <summary>The level's points, as the top bar counts them down.</summary>
+	protected static int Points() {
+		return int.Parse(Futile.Seen().Last(item => item.kind == "label" && item.y > 330 && item.x < -300).name.Trim('"'));
+	}
+
 	/// <summary>Drags each tile onto its own cell until the picture is whole.</summary>
 	protected static void Solve() {
-		List<FSeen> tiles = Tiles();
-		float[] columns = tiles.Select(tile => (float)Math.Round(tile.x)).Distinct().OrderBy(x => x).ToArray();
-		float[] rows = tiles.Select(tile => (float)Math.Round(tile.y)).Distinct().OrderByDescending(y => y).ToArray();
-		foreach (FSeen home in tiles.OrderBy(tile => tile.name)) {
-			string[] cell = home.name.Split('_');
-			FSeen tile = Tiles().Find(item => item.name == home.name);
-			float x = columns[int.Parse(cell[2])];
-			float y = rows[int.Parse(cell[1])];
+		List<double> columns, rows;
+		Grid(Tiles(), out columns, out rows);
+		foreach (string name in Tiles().Select(tile => tile.name).OrderBy(name => name)) {
+			string[] cell = name.Split('_');
+			FSeen tile = Tiles().Find(item => item.name == name);
+			double x = columns[int.Parse(cell[2])];
+			double y = rows[int.Parse(cell[1])];
 			if (Math.Round(tile.x) != x || Math.Round(tile.y) != y) {
-				Host.Drag(tile.x, tile.y, x, y);
+				Host.Drag(tile.x, tile.y, (float)x, (float)y);
 				Wait(0.5f);
 			}
 		}

@@ -4,26 +4,6 @@ using System.Linq;
 using Xunit;
 
 public class LevelTests : GameTest {
-	/// <summary>The cell each tile stands in, by tile name, read from where the tiles are drawn.</summary>
-	static Dictionary<string, string> Cells() {
-		List<FSeen> tiles = Tiles();
-		List<double> columns = tiles.Select(tile => Math.Round(tile.x)).Distinct().OrderBy(x => x).ToList();
-		List<double> rows = tiles.Select(tile => Math.Round(tile.y)).Distinct().OrderByDescending(y => y).ToList();
-		return tiles.ToDictionary(tile => tile.name, tile => "_" + rows.IndexOf(Math.Round(tile.y)) + "_" + columns.IndexOf(Math.Round(tile.x)));
-	}
-
-	static int Points() {
-		return int.Parse(Futile.Seen().Last(item => item.kind == "label" && item.y > 330 && item.x < -300).name.Trim('"'));
-	}
-
-	/// <summary>Saved progress at that level, with today's daily bonus already offered.</summary>
-	void StartAtLevel(int level) {
-		CryptoPlayerPrefs.SetInt("levelCurrent", level);
-		CryptoPlayerPrefs.SetLong("candyStoreLastOfferTimeStamp", DateTime.Now.ToFileTimeUtc());
-		CryptoPlayerPrefs.Save();
-		Launch();
-	}
-
 	[Fact]
 	public void PlayFromTheMenuOpensTheLevelStartScreen() {
 		OpenLevelStart();
@@ -53,7 +33,7 @@ public class LevelTests : GameTest {
 
 	[Fact]
 	public void DraggedTilesSwapCellsAndADropOnNoTileGoesBack() {
-		StartAtLevel(4);
+		LaunchAtLevel(4);
 		OpenLevelStart();
 		StartLevel();
 		Dictionary<string, string> before = Cells();
@@ -72,7 +52,7 @@ public class LevelTests : GameTest {
 
 	[Fact]
 	public void ARevealedTileIsNeitherDraggedNorDroppedOn() {
-		StartAtLevel(4);
+		LaunchAtLevel(4);
 		OpenLevelStart();
 		StartLevel();
 		Tap("Reveal\\nOne");
@@ -108,7 +88,7 @@ public class LevelTests : GameTest {
 
 	[Fact]
 	public void ReachingAMilestoneLightsItsStar() {
-		StartAtLevel(9);
+		LaunchAtLevel(9);
 		OpenLevelStart();
 		Assert.False(Seen("GAME_star").Exists(star => star.x > 0));
 		StartLevel();
@@ -120,7 +100,7 @@ public class LevelTests : GameTest {
 
 	[Fact]
 	public void LosingSendsThePlayerBackAfterTheLastMilestoneWithTheGraveAndTheTipOnce() {
-		StartAtLevel(7);
+		LaunchAtLevel(7);
 		OpenLevelStart();
 		StartLevel();
 		Wait(50);

@@ -3,26 +3,8 @@ using System.Linq;
 using Xunit;
 
 public class LifelineTests : GameTest {
-	static int Points() {
-		return int.Parse(Futile.Seen().Last(item => item.kind == "label" && item.y > 330 && item.x < -300).name.Trim('"'));
-	}
-
-	static int CorrectTiles() {
-		return Tiles().Count(tile => IsHome(tile));
-	}
-
-	/// <summary>Whether a tile stands in its own cell, read from where the tiles are drawn.</summary>
-	static bool IsHome(FSeen tile) {
-		double[] columns = Tiles().Select(item => Math.Round(item.x)).Distinct().OrderBy(x => x).ToArray();
-		double[] rows = Tiles().Select(item => Math.Round(item.y)).Distinct().OrderByDescending(y => y).ToArray();
-		return tile.name.EndsWith("_" + Array.IndexOf(rows, Math.Round(tile.y)) + "_" + Array.IndexOf(columns, Math.Round(tile.x)));
-	}
-
 	void PlayLevelFour() {
-		CryptoPlayerPrefs.SetInt("levelCurrent", 4);
-		CryptoPlayerPrefs.SetLong("candyStoreLastOfferTimeStamp", DateTime.Now.ToFileTimeUtc());
-		CryptoPlayerPrefs.Save();
-		Launch();
+		LaunchAtLevel(4);
 		OpenLevelStart();
 		StartLevel();
 	}
@@ -49,7 +31,8 @@ public class LifelineTests : GameTest {
 		Wait(1);
 		Assert.True(CorrectTiles() > correct);
 		FSeen locked = Seen("GAME_revealedLock").Single();
-		Assert.True(IsHome(Tiles().Single(tile => tile.x == locked.x && tile.y == locked.y)));
+		string lockedTile = Tiles().Single(tile => tile.x == locked.x && tile.y == locked.y).name;
+		Assert.EndsWith(Cells()[lockedTile], lockedTile);
 		Assert.Equal(3, Count(LifelineType.RevealOne));
 	}
 

@@ -4,10 +4,6 @@ using UnityEngine;
 using Xunit;
 
 public class PauseTests : GameTest {
-	static int Points() {
-		return int.Parse(Futile.Seen().Last(item => item.kind == "label" && item.y > 330 && item.x < -300).name.Trim('"'));
-	}
-
 	static string Layout() {
 		return string.Join(",", Tiles().OrderBy(tile => tile.name).Select(tile => tile.x + ":" + tile.y));
 	}
@@ -44,10 +40,7 @@ public class PauseTests : GameTest {
 
 	[Fact]
 	public void ALevelLeftMidwayComesBackAsItWasAfterARestart() {
-		CryptoPlayerPrefs.SetInt("levelCurrent", 4);
-		CryptoPlayerPrefs.SetLong("candyStoreLastOfferTimeStamp", DateTime.Now.ToFileTimeUtc());
-		CryptoPlayerPrefs.Save();
-		Launch();
+		LaunchAtLevel(4);
 		OpenLevelStart();
 		StartLevel();
 		Tap("Reveal\\nOne");

@@ -5,12 +5,8 @@ using Xunit;
 public class RewardGoalTests : GameTest {
 	/// <summary>Plays the level from its start screen, with something done before it is solved; its result text.</summary>
 	string WinLevel(int level, Action beforeSolving) {
-		CryptoPlayerPrefs.SetInt("levelCurrent", level);
-		CryptoPlayerPrefs.SetInt("levelHighestBeaten", 0);
 		CryptoPlayerPrefs.SetInt("scoreCurrent", 0);
-		CryptoPlayerPrefs.SetLong("candyStoreLastOfferTimeStamp", DateTime.Now.ToFileTimeUtc());
-		CryptoPlayerPrefs.Save();
-		Launch();
+		LaunchAtLevel(level);
 		OpenLevelStart();
 		StartLevel();
 		beforeSolving();
