@@ -79,7 +79,15 @@ public static class Host {
 		if (words.Length == 0) {
 			return true;
 		}
-		float[] numbers = Array.ConvertAll(words, word => float.TryParse(word, NumberStyles.Float, CultureInfo.InvariantCulture, out float number) ? number : 0);
+		float[] numbers = new float[words.Length];
+		bool isNumbers = true;
+		for (int i = 1; i < words.Length; i++) {
+			isNumbers &= float.TryParse(words[i], NumberStyles.Float, CultureInfo.InvariantCulture, out numbers[i]);
+		}
+		int needed = words[0] == "drag" ? 4 : words[0] == "tap" ? 2 : words[0] == "wait" || words[0] == "install" ? 1 : 0;
+		if (words.Length <= needed || (needed > 1 || words[0] == "wait") && !isNumbers) {
+			words[0] = "help";
+		}
 		switch (words[0]) {
 		case "tap":
 			Tap(numbers[1], numbers[2]);

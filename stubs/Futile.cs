@@ -85,7 +85,6 @@ public class FNode {
 	public float rotation { get; set; }
 	public float alpha { get { return _alpha; } set { _alpha = value; } }
 	public bool isVisible { get; set; } = true;
-	public FContainer container { get { return _container; } }
 
 	public void MoveToFront() {
 		if (_container != null) {
@@ -186,8 +185,6 @@ public class FSprite : FNode {
 		_element = Futile.atlasManager.GetElementWithName(elementName);
 	}
 
-	public FAtlasElement element { get { return _element; } }
-
 	public virtual Color color { get; set; } = Color.white;
 
 	public virtual float width {
@@ -271,9 +268,7 @@ public class FLabel : FNode {
 }
 
 public class FTouch {
-	public int fingerId;
 	public Vector2 position;
-	public TouchPhase phase;
 }
 
 public interface FSingleTouchableInterface {
@@ -312,11 +307,9 @@ public class FTouchManager {
 				continue;
 			}
 			FTouch touch = new FTouch();
-			touch.fingerId = input.fingerId;
-			touch.phase = input.phase;
 			touch.position = new Vector2(input.position.x - Futile.screen.halfWidth, input.position.y - Futile.screen.halfHeight);
 
-			if (touch.phase == TouchPhase.Began) {
+			if (input.phase == TouchPhase.Began) {
 				_theSingleTouchable = null;
 				List<FNode> order = Futile.DrawingOrder();
 				List<FSingleTouchableInterface> targets = _singleTouchables.FindAll(target => (target as FNode).isOnStage);
@@ -330,12 +323,12 @@ public class FTouchManager {
 			}
 			else if (_theSingleTouchable != null) {
 				FSingleTouchableInterface target = _theSingleTouchable;
-				if (touch.phase == TouchPhase.Moved || touch.phase == TouchPhase.Stationary) {
+				if (input.phase == TouchPhase.Moved || input.phase == TouchPhase.Stationary) {
 					target.HandleSingleTouchMoved(touch);
 				}
 				else {
 					_theSingleTouchable = null;
-					if (touch.phase == TouchPhase.Ended) {
+					if (input.phase == TouchPhase.Ended) {
 						target.HandleSingleTouchEnded(touch);
 					}
 					else {

@@ -63,8 +63,11 @@ public static class Phone {
 		Record("dialog", title + ": " + message + " [" + string.Join(" / ", buttons) + "]");
 	}
 
-	/// <summary>The person taps a button (0 the first) of the dialog on top.</summary>
+	/// <summary>The person taps a button (0 the first) of the dialog on top, if one is open.</summary>
 	public static void Answer(int button) {
+		if (dialogs.Count == 0) {
+			return;
+		}
 		Dialog dialog = dialogs[dialogs.Count - 1];
 		dialogs.Remove(dialog);
 		dialog.answered(Math.Min(button, dialog.buttons.Length - 1));
@@ -79,8 +82,11 @@ public static class Phone {
 		Record("notification", "scheduled \"" + title + "\": " + message);
 	}
 
-	/// <summary>The person opens the first notification: the app comes to the front with its action.</summary>
+	/// <summary>The person opens the first notification, if one is shown: the app comes to the front with its action.</summary>
 	public static void OpenNotification() {
+		if (notifications.Count == 0) {
+			return;
+		}
 		Notification notification = notifications[0];
 		notifications.Clear();
 		Engine.SetPaused(false);
