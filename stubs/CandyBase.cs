@@ -103,6 +103,10 @@ public class CandyBase : MonoBehaviour {
 	}
 
 	void OnDestroy() {
+		AndroidInAppPurchaseManager billing = SA_Singleton<AndroidInAppPurchaseManager>.instance;
+		billing.ActionProductPurchased -= HandlePurchased;
+		billing.ActionProductConsumed -= ConsumedSku;
+		Phone.NotificationOpened -= ActOnOpenedAction;
 		instance = null;
 		OPEN_EXTERNAL = CandyExternal.NONE;
 		isBillingAvailable = false;

@@ -79,6 +79,7 @@ public class AdsAndBonusTests : GameTest {
 	public void LeavingSchedulesANotificationThatPaysARevealOneWhenOpened() {
 		Host.Do("leave");
 		Assert.Equal("Don't give up yet!", Phone.notifications[0].title);
+		Launch();
 		Host.Do("notification");
 		Assert.Equal(5, Count(LifelineType.RevealOne));
 		Assert.Equal("Success", LastDialog);
