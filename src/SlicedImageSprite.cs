@@ -10,7 +10,6 @@ public class SlicedImageSprite : FContainer {
 	private FSprite _dropSignifier;
 	private FSprite _revealedSignifier;
 	private FSprite _shimmer;
-	private bool _isRevealed;
 	
 	public SlicedImageSprite(int level, int row, int column) {
 		this.row = row;
@@ -44,7 +43,7 @@ public class SlicedImageSprite : FContainer {
 	public int column { get; private set; }
 	public int positionRow { get; set; }
 	public int positionColumn { get; set; }
-	public bool isRevealed { get { return _isRevealed; } }
+	public bool isRevealed { get; private set; }
 	public float width { get { return _slice.width; } }
 	public float height { get { return _slice.height; } }
 	
@@ -68,7 +67,7 @@ public class SlicedImageSprite : FContainer {
 	/// the Reveal One lifeline took away; a restored game shows it at once.
 	/// </summary>
 	public void OverlayRevealedSignifier(bool revealed, bool animate) {
-		_isRevealed = revealed;
+		isRevealed = revealed;
 		_revealedSignifier.scale = 1.0f;
 		_revealedSignifier.alpha = revealed ? 1.0f : 0.0f;
 		if (revealed && animate) {

@@ -70,20 +70,15 @@ public class FAtlasManager {
 }
 
 public class FNode {
-	float _x;
-	float _y;
-	float _scaleX = 1.0f;
-	float _scaleY = 1.0f;
-	float _alpha = 1.0f;
 	internal FContainer _container;
 
-	public float x { get { return _x; } set { _x = value; } }
-	public float y { get { return _y; } set { _y = value; } }
-	public float scaleX { get { return _scaleX; } set { _scaleX = value; } }
-	public float scaleY { get { return _scaleY; } set { _scaleY = value; } }
-	public float scale { get { return _scaleX; } set { _scaleX = value; _scaleY = value; } }
+	public float x { get; set; }
+	public float y { get; set; }
+	public float scaleX { get; set; } = 1.0f;
+	public float scaleY { get; set; } = 1.0f;
+	public float scale { get { return scaleX; } set { scaleX = value; scaleY = value; } }
 	public float rotation { get; set; }
-	public float alpha { get { return _alpha; } set { _alpha = value; } }
+	public float alpha { get; set; } = 1.0f;
 	public bool isVisible { get; set; } = true;
 
 	public void MoveToFront() {
@@ -100,7 +95,7 @@ public class FNode {
 
 	public Vector2 LocalToGlobal(Vector2 localVector) {
 		for (FNode node = this; node != null; node = node._container) {
-			localVector = new Vector2(node._x + localVector.x * node._scaleX, node._y + localVector.y * node._scaleY);
+			localVector = new Vector2(node.x + localVector.x * node.scaleX, node.y + localVector.y * node.scaleY);
 		}
 		return localVector;
 	}
@@ -109,7 +104,7 @@ public class FNode {
 		if (_container != null) {
 			globalVector = _container.GlobalToLocal(globalVector);
 		}
-		return new Vector2((globalVector.x - _x) / _scaleX, (globalVector.y - _y) / _scaleY);
+		return new Vector2((globalVector.x - x) / scaleX, (globalVector.y - y) / scaleY);
 	}
 
 	public bool isOnStage {
@@ -142,7 +137,7 @@ public class FNode {
 	internal virtual Vector2 drawnSize { get { return new Vector2(0, 0); } }
 	internal virtual string drawnKind { get { return null; } }
 	internal virtual string drawnName { get { return null; } }
-	internal virtual float drawnAlpha { get { return _alpha; } }
+	internal virtual float drawnAlpha { get { return alpha; } }
 }
 
 public class FContainer : FNode {
