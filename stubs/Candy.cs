@@ -27,7 +27,8 @@ public enum CandyExternal {
 
 /// <summary>
 /// A full-screen scene. It slides in from one screen away (Up: from below, Down: from above) and out
-/// again; a cover slides over the current scene without taking its place.
+/// again; a cover slides over the current scene without taking its place, and takes the touches that
+/// land on it, so none reaches the scene beneath.
 /// </summary>
 public class CandyScene : FContainer, FSingleTouchableInterface {
 	public static float slideDuration = 1.0f;
@@ -47,6 +48,9 @@ public class CandyScene : FContainer, FSingleTouchableInterface {
 		_isCover = isCover;
 		if (!isCover) {
 			CandyBase.instance.currentScene = this;
+		}
+		else {
+			EnableSingleTouch();
 		}
 		x = 0;
 		y = direction == CandySlideDirection.Up ? -Futile.screen.height : Futile.screen.height;
@@ -83,7 +87,8 @@ public class CandyScene : FContainer, FSingleTouchableInterface {
 	}
 
 	public virtual bool HandleSingleTouchBegan(FTouch touch) {
-		return false;
+		Vector2 local = GlobalToLocal(touch.position);
+		return _isCover && Math.Abs(local.x) <= Futile.screen.halfWidth && Math.Abs(local.y) <= Futile.screen.halfHeight;
 	}
 
 	public virtual void HandleSingleTouchMoved(FTouch touch) {

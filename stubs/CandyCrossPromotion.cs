@@ -74,12 +74,14 @@ public class CandyKingsCourtApp {
 		this.rewardCount = rewardCount;
 	}
 
-	/// <summary>Asks; on yes its store page opens and it is the active king. Its caller passes false, whose meaning is not known here.</summary>
+	/// <summary>Asks; on yes its store page opens and, while it is not on the phone, it is the active king. Its caller passes false, whose meaning is not known here.</summary>
 	public void ShowAlert(bool arg) {
 		CandyNativeConfirmDialog dialog = new CandyNativeConfirmDialog("Free Lifelines", "Download " + title + " for free and get " + CandyBase.instance.StringForRewardCount(rewardCount) + "!", "Download", "No thanks");
 		dialog.ConfirmResponse += delegate (bool confirmed) {
 			if (confirmed) {
-				_court.activeKing = this;
+				if (!CandyBase.CheckAppIsPresent(packageName)) {
+					_court.activeKing = this;
+				}
 				Phone.OpenPage("market://details?id=" + packageName);
 			}
 		};

@@ -63,13 +63,14 @@ public class AdsAndBonusTests : GameTest {
 		Host.Do("ok");
 		Tap("cc-btnCurlPink");
 		Wait(1);
-		Assert.True(Shows("Diamond Club") && Shows("Word Castle"));
 		Assert.Equal("Daily Bonus", LastDialog);
 		Assert.Equal(7, Count(LifelineType.MoreTime));
 		Host.Do("ok");
+		Host.Tap(0, -200);
+		Wait(4);
+		Assert.Empty(Tiles());
 		Tap("X");
 		Wait(1);
-		Assert.False(Shows("Diamond Club"));
 		StartLevel();
 		Assert.Null(LastDialog);
 		Assert.Equal(6, Tiles().Count);

@@ -104,16 +104,25 @@ public class FreeLifelinesTests : GameTest {
 	}
 
 	[Fact]
-	public void AnInstalledCrossPromotedAppPaysItsRevealOnes() {
+	public void AnInstalledCrossPromotedAppPaysItsRevealOnesOnce() {
 		CryptoPlayerPrefs.SetInt("levelHighestBeaten", 10);
 		Taken(7, true, false);
 		Assert.Equal("Free Lifelines", LastDialog);
+		string package = game.semaphore.kingsCourt.GetAppToShow().packageName;
+		Host.Do("no");
+		OpenStore();
+		Tap("Download App");
 		Host.Do("yes");
-		Assert.Contains("page: market://details?id=com.example.wordcastle", Phone.said);
+		Assert.True(UnityEngine.Engine.isPaused);
 		Host.Do("return");
 		Assert.Equal(4, Count(LifelineType.RevealOne));
 		Host.Do("leave");
-		Host.Do("install com.example.wordcastle");
+		Host.Do("install " + package);
+		Host.Do("return");
+		Assert.Equal(7, Count(LifelineType.RevealOne));
+
+		Tap("Download App");
+		Host.Do("yes");
 		Host.Do("return");
 		Assert.Equal(7, Count(LifelineType.RevealOne));
 	}

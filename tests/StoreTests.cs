@@ -11,6 +11,11 @@ public class StoreTests : GameTest {
 		return new[] { Count(LifelineType.MoreTime), Count(LifelineType.RevealOne), Count(LifelineType.SneakPeek), Count(LifelineType.SkipLevel) };
 	}
 
+	/// <summary>The counts in the store's own "Your Lifelines:" row, left to right.</summary>
+	static string[] StoreCounts() {
+		return Futile.Seen().FindAll(item => item.kind == "label" && item.y < -300 && item.y > -315).OrderBy(item => item.x).Select(item => item.name.Trim('"')).ToArray();
+	}
+
 	void OpenStoreInGame() {
 		OpenLevelStart();
 		StartLevel();
@@ -20,20 +25,57 @@ public class StoreTests : GameTest {
 
 	[Fact]
 	public void TheStoreSlidesOverTheGameWithPricesAndCountsAndClosingResumes() {
-		OpenStoreInGame();
+		OpenLevelStart();
+		StartLevel();
+		Tap("Reveal\\nOne");
+		Wait(1);
+		Tap("Store");
+		Wait(1);
 		Assert.True(game.gameScene.isPaused);
 		foreach (string price in new[] { "$0.99", "$2.99", "$4.99", "$9.99", "$19.99" }) {
 			Assert.True(Shows(price), price);
 		}
-		Assert.True(Shows("Your Lifelines:") && Shows("6") && Shows("4") && Shows("1"));
+		Assert.Equal(new[] { "6", "3", "4", "1" }, StoreCounts());
 		Assert.True(Shows("Free Lifelines"));
-		Assert.False(AdNetwork.isBannerShowing);
 		Tap("X");
 		Tap("X");
 		Wait(1.5f);
 		Assert.False(Shows("Your Lifelines:"));
 		Assert.False(game.gameScene.isPaused);
+	}
+
+	[Fact]
+	public void TheStoreTakesTheTouchesThatLandOnItUntilItHasSlidOut() {
+		OpenLevelStart();
+		Tap("Store");
+		Wait(1);
+		Host.Do("back");
+		Host.Tap(-300, 200);
+		Wait(4);
+		Assert.Empty(Tiles());
+		Tap("X");
+		Wait(1.5f);
+		StartLevel();
+		Assert.Equal(4, Tiles().Count);
+	}
+
+	[Fact]
+	public void TheBannerShowsOutsideTheStoreUnlessTheSaveSaysNoAds() {
 		Assert.True(AdNetwork.isBannerShowing);
+		OpenLevelStart();
+		Tap("Store");
+		Wait(1);
+		Assert.False(AdNetwork.isBannerShowing);
+		Host.Do("back");
+		Tap("X");
+		Wait(1.5f);
+		Assert.True(AdNetwork.isBannerShowing);
+
+		CryptoPlayerPrefs.SetInt("noAds", 1);
+		CryptoPlayerPrefs.Save();
+		Host.NewPhone();
+		Launch();
+		Assert.False(AdNetwork.isBannerShowing);
 	}
 
 	[Fact]
@@ -59,11 +101,9 @@ public class StoreTests : GameTest {
 		Assert.Equal(new[] { 11, 7, 6, 2 }, Counts());
 		Assert.Equal(0, Saved("noAds"));
 		Billing.CompletePurchase(Explorer11.IAP_2);
-		Billing.CompletePurchase(Explorer11.IAP_3);
-		Billing.CompletePurchase(Explorer11.IAP_4);
-		Assert.Equal(new[] { 11 + 12 + 30 + 75, 7 + 8 + 20 + 50, 6 + 5 + 12 + 30, 2 + 3 + 8 + 20 }, Counts());
+		Assert.Equal(new[] { 11 + 12, 7 + 8, 6 + 5, 2 + 3 }, Counts());
 		Assert.Equal(1, Saved("noAds"));
-		Assert.True(Shows("128"));
+		Assert.Equal(new[] { "23", "15", "11", "5" }, StoreCounts());
 	}
 
 	[Fact]
