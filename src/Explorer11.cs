@@ -209,7 +209,7 @@ public class Explorer11 : CandyBase {
 	}
 	
 	protected override void ExitingApp() {
-		if (currentScene == gameScene) {
+		if (currentScene == gameScene && !gameScene.isPaused) {
 			PauseGame(null);
 		}
 	}

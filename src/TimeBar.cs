@@ -115,7 +115,7 @@ public class TimeBar : FContainer
 			// counting down
 			if (newCheck >= 0)
 			{
-				for (int i=newCheck; i<currentCheck; i++)
+				for (int i=newCheck + 1; i<=currentCheck && i<_coloredTimeCells.Length; i++)
 				{
 					_coloredTimeCells[i].alpha = 0.0f;
 				}

@@ -27,8 +27,15 @@ public class LevelTests : GameTest {
 		Assert.All(cells, cell => Assert.False(cell.Key.EndsWith(cell.Value)));
 		Assert.True(Shows("GAME_countdownPillGreen") && Shows("II") && Shows("Store"));
 		int points = Points();
-		Wait(3);
-		Assert.InRange(Points(), points - 60, points - 40);
+		int lit = TimeCells();
+		Wait(20);
+		Assert.InRange(Points(), points - 350, points - 310);
+		Assert.InRange(TimeCells(), lit * 2 / 3 - 1, lit * 2 / 3 + 1);
+	}
+
+	/// <summary>The time bar's lit cells, fully or partly.</summary>
+	static int TimeCells() {
+		return Futile.Seen().Count(item => item.name.StartsWith("GAME_countdownPill") && item.name != "GAME_countdownPillBlack");
 	}
 
 	[Fact]

@@ -39,6 +39,20 @@ public class PauseTests : GameTest {
 	}
 
 	[Fact]
+	public void LeavingTheAppWhileTheGameIsSuspendedSuspendsNothingAgain() {
+		OpenLevelStart();
+		StartLevel();
+		Wait(3);
+		Tap("Store");
+		Wait(1);
+		float spent = CryptoPlayerPrefs.GetFloat("actualTimeSpent");
+		Host.Do("leave");
+		Host.Do("return");
+		Assert.False(Shows("Paused"));
+		Assert.Equal(spent, CryptoPlayerPrefs.GetFloat("actualTimeSpent"));
+	}
+
+	[Fact]
 	public void ALevelLeftMidwayComesBackAsItWasAfterARestart() {
 		LaunchAtLevel(4);
 		OpenLevelStart();
