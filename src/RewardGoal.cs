@@ -31,7 +31,9 @@ public abstract class RewardGoal {
 		return "You earned " + RewardLifelinesText() + "!";
 	}
 
-	/// <summary>For example 2 "More Time" lifelines.</summary>
+	/// <summary>
+	/// For example 2 "More Time" lifelines.
+	/// </summary>
 	protected string RewardLifelinesText() {
 		int count = (int) rewardMultiplier;
 		return count + " \"" + LifelineButton.LifelineTypeName(rewardLifeline) + "\" lifeline" + (count == 1 ? string.Empty : "s");

@@ -10,12 +10,17 @@ public class SlicedImageSprite : FContainer {
 	private FSprite _dropSignifier;
 	private FSprite _revealedSignifier;
 	private FSprite _shimmer;
+	private int _row;
+	private int _column;
+	private int _positionRow;
+	private int _positionColumn;
+	private bool _isRevealed;
 	
 	public SlicedImageSprite(int level, int row, int column) {
-		this.row = row;
-		this.column = column;
-		positionRow = row;
-		positionColumn = column;
+		_row = row;
+		_column = column;
+		_positionRow = row;
+		_positionColumn = column;
 		
 		_slice = new FSprite(SlicedImageAtlas.ElementName(level, row, column));
 		AddChild(_slice);
@@ -29,7 +34,9 @@ public class SlicedImageSprite : FContainer {
 		_shimmer = AddHiddenOverlay();
 	}
 	
-	/// <summary>A white sprite over the whole tile, not shown yet.</summary>
+	/// <summary>
+	/// A white sprite over the whole tile, not shown yet.
+	/// </summary>
 	private FSprite AddHiddenOverlay() {
 		FSprite overlay = new FSprite("Futile_White");
 		overlay.width = _slice.width;
@@ -39,11 +46,11 @@ public class SlicedImageSprite : FContainer {
 		return overlay;
 	}
 	
-	public int row { get; private set; }
-	public int column { get; private set; }
-	public int positionRow { get; set; }
-	public int positionColumn { get; set; }
-	public bool isRevealed { get; private set; }
+	public int row { get { return _row; } }
+	public int column { get { return _column; } }
+	public int positionRow { get { return _positionRow; } set { _positionRow = value; } }
+	public int positionColumn { get { return _positionColumn; } set { _positionColumn = value; } }
+	public bool isRevealed { get { return _isRevealed; } }
 	public float width { get { return _slice.width; } }
 	public float height { get { return _slice.height; } }
 	
@@ -56,7 +63,9 @@ public class SlicedImageSprite : FContainer {
 		return Math.Abs(localPoint.x) <= width / 2.0f && Math.Abs(localPoint.y) <= height / 2.0f;
 	}
 	
-	/// <summary>A short flash, when a locked tile is touched.</summary>
+	/// <summary>
+	/// A short flash, when a locked tile is touched.
+	/// </summary>
 	public void Shimmer() {
 		_shimmer.alpha = 0.8f;
 		Go.to(_shimmer, 0.3f, new GoTweenConfig().floatProp("alpha", 0.0f));
@@ -67,7 +76,7 @@ public class SlicedImageSprite : FContainer {
 	/// the Reveal One lifeline took away; a restored game shows it at once.
 	/// </summary>
 	public void OverlayRevealedSignifier(bool revealed, bool animate) {
-		isRevealed = revealed;
+		_isRevealed = revealed;
 		_revealedSignifier.scale = 1.0f;
 		_revealedSignifier.alpha = revealed ? 1.0f : 0.0f;
 		if (revealed && animate) {
@@ -83,7 +92,9 @@ public class SlicedImageSprite : FContainer {
 		}
 	}
 	
-	/// <summary>Marks the tile a drag would drop on.</summary>
+	/// <summary>
+	/// Marks the tile a drag would drop on.
+	/// </summary>
 	public void OverlayDropSignifier(bool show) {
 		_dropSignifier.alpha = show ? 0.4f : 0.0f;
 	}

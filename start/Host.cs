@@ -1,6 +1,7 @@
 // The start: one short example doing the host's part, which Unity plays on a phone. It creates
-// Explorer11 with the inspector values its scene holds, calls it as the engine does, frame after
-// frame, takes a person's typed input and prints the screen and what the stand-ins are asked.
+// Explorer11 with inspector values chosen here, as no scene is in the repository, calls it as the
+// engine does, takes a person's typed input, running frames only while a tap, drag, wait or back
+// runs, and prints the screen and what the stand-ins are asked.
 using System;
 using System.Collections.Generic;
 using System.Globalization;

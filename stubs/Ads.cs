@@ -1,6 +1,6 @@
 // A plain stand-in for the ad network, not a real one: it records the banner, the interstitials and
 // the rewarded videos it is asked for. A video ends a few seconds later, finished unless a test
-// asks for it to end unfinished or with an error.
+// asks for it to end unfinished.
 using System;
 using UnityEngine;
 
@@ -9,12 +9,10 @@ public static class AdNetwork {
 
 	public static bool isBannerShowing;
 	public static bool nextVideoCompleted = true;
-	public static bool nextVideoError;
 
 	public static void Reset() {
 		isBannerShowing = false;
 		nextVideoCompleted = true;
-		nextVideoError = false;
 	}
 
 	internal static void ShowBanner() {
@@ -35,15 +33,13 @@ public static class AdNetwork {
 		Phone.Record("ads", "interstitial shown");
 	}
 
-	internal static void ShowVideo(Action<bool, bool> ended) {
+	internal static void ShowVideo(Action<bool> ended) {
 		Phone.Record("ads", "rewarded video playing");
 		Engine.After(_VIDEO_SECONDS, delegate {
 			bool completed = nextVideoCompleted;
-			bool error = nextVideoError;
 			nextVideoCompleted = true;
-			nextVideoError = false;
-			Phone.Record("ads", "rewarded video " + (error ? "failed" : completed ? "finished" : "closed unfinished"));
-			ended(completed, error);
+			Phone.Record("ads", "rewarded video " + (completed ? "finished" : "closed unfinished"));
+			ended(completed);
 		});
 	}
 }

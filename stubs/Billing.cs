@@ -76,7 +76,7 @@ public class AndroidInAppPurchaseManager : SA_Singleton<AndroidInAppPurchaseMana
 		if (isServiceAvailable) {
 			foreach (string sku in skus) {
 				if (_prices.ContainsKey(sku)) {
-					_inventory.products[sku] = new Dictionary<string, string> { { "productId", sku }, { "price", _prices[sku] } };
+					_inventory.products[sku] = new Dictionary<string, string> { { "price", _prices[sku] } };
 				}
 			}
 		}

@@ -204,14 +204,9 @@ public class CandySliceButton : CandyTouchButton {
 }
 
 /// <summary>Only as far as the top bar uses it: it can be enabled and take touches.</summary>
-public class CandyToggleButton : CandyTouchButton {
-	public CandyToggleButton(string soundName) : base(soundName) {
-	}
-
-	public override float width { get { return 0.0f; } }
-	public override float height { get { return 0.0f; } }
-
-	protected override void Release() {
+/// <summary>Only named in the top bar's checks: the game makes none.</summary>
+public abstract class CandyToggleButton : CandyTouchButton {
+	protected CandyToggleButton() : base(null) {
 	}
 }
 
@@ -272,20 +267,19 @@ public class CandyAnimatedSprite : FSprite {
 	int _frameCount;
 	string _framePrefix;
 	float _framesPerSecond;
-	bool _loops;
 	int _shownFrame;
 	float _animationTime;
 	GoTween _tween;
 	Dictionary<int, string> _frameSounds = new Dictionary<int, string>();
 
+	/// <summary>
+	/// Its one caller passes false for both flags, which by their names would loop it and play it at
+	/// once; it plays once, when restarted.
+	/// </summary>
 	public CandyAnimatedSprite(int frameCount, string firstFrameElementName, float framesPerSecond, bool loops, bool playsAtOnce) : base(firstFrameElementName) {
 		_frameCount = frameCount;
 		_framePrefix = firstFrameElementName.Substring(0, firstFrameElementName.LastIndexOf('_') + 1);
 		_framesPerSecond = framesPerSecond;
-		_loops = loops;
-		if (playsAtOnce) {
-			Restart();
-		}
 	}
 
 	/// <summary>Seconds into the animation; GoKit moves it on.</summary>
@@ -322,10 +316,7 @@ public class CandyAnimatedSprite : FSprite {
 	}
 
 	void AnimationEnded(AbstractGoTween abt) {
-		if (_loops) {
-			Restart();
-		}
-		else if (SignalAnimationEnded != null) {
+		if (SignalAnimationEnded != null) {
 			SignalAnimationEnded(this);
 		}
 	}

@@ -214,9 +214,9 @@ public class CandyBase : MonoBehaviour {
 	}
 
 	public void ShowVideoAd(bool arg) {
-		AdNetwork.ShowVideo(delegate (bool completed, bool error) {
+		AdNetwork.ShowVideo(delegate (bool completed) {
 			if (SignalIncentivizedAdWatched != null) {
-				SignalIncentivizedAdWatched(completed, error);
+				SignalIncentivizedAdWatched(completed, false);
 			}
 		});
 	}

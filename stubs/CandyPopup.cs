@@ -21,7 +21,6 @@ public class CandyPopupPanel : FContainer {
 		AddChild(_background);
 	}
 
-	internal float width { get { return _background.width; } }
 	internal float height { get { return _background.height; } }
 
 	/// <summary>The item buttons one under the other below the title; the panel grows to hold them.</summary>
@@ -88,12 +87,11 @@ public class CandyPopupItemButton : CandyTouchButton {
 public class CandyPopup : FContainer, FSingleTouchableInterface {
 	protected CandyPopupPanel _panel;
 
-	bool _closesOnTouchOutside;
-
-	/// <summary>The title is drawn at its two scales over a panel of the given size.</summary>
+	/// <summary>
+	/// The title is drawn at its two scales over a panel of the given size. Both callers pass false
+	/// for closesOnTouchOutside: a touch outside the panel closes nothing.
+	/// </summary>
 	public CandyPopup(string title, string fontName, float titleScaleX, float titleScaleY, float width, float height, bool hasCloseButton, bool closesOnTouchOutside) {
-		_closesOnTouchOutside = closesOnTouchOutside;
-
 		FSprite shade = new FSprite("Futile_White");
 		shade.color = Color.black;
 		shade.alpha = 0.5f;
@@ -140,10 +138,6 @@ public class CandyPopup : FContainer, FSingleTouchableInterface {
 
 	/// <summary>Takes every touch its buttons do not, so nothing under it is touched.</summary>
 	public bool HandleSingleTouchBegan(FTouch touch) {
-		Vector2 local = _panel.GlobalToLocal(touch.position);
-		if (_closesOnTouchOutside && (Math.Abs(local.x) > _panel.width / 2.0f || Math.Abs(local.y) > _panel.height / 2.0f)) {
-			Close();
-		}
 		return true;
 	}
 

@@ -252,7 +252,7 @@ public class FLabel : FNode {
 			}
 			float width = longest * size * _CHARACTER_WIDTH;
 			float height = lines.Length * size;
-			return new Rect(-width / 2, -height / 2, width, height);
+			return new Rect(width, height);
 		}
 	}
 
@@ -318,17 +318,12 @@ public class FTouchManager {
 			}
 			else if (_theSingleTouchable != null) {
 				FSingleTouchableInterface target = _theSingleTouchable;
-				if (input.phase == TouchPhase.Moved || input.phase == TouchPhase.Stationary) {
+				if (input.phase == TouchPhase.Moved) {
 					target.HandleSingleTouchMoved(touch);
 				}
 				else {
 					_theSingleTouchable = null;
-					if (input.phase == TouchPhase.Ended) {
-						target.HandleSingleTouchEnded(touch);
-					}
-					else {
-						target.HandleSingleTouchCanceled(touch);
-					}
+					target.HandleSingleTouchEnded(touch);
 				}
 			}
 		}

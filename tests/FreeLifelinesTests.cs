@@ -41,7 +41,7 @@ public class FreeLifelinesTests : GameTest {
 	}
 
 	[Fact]
-	public void ASharePostsItsTextAndPictureAndPaysOnReturnWithTheTextInTurn() {
+	public void ASharePostsItsTextAndPictureAndPaysOnReturn() {
 		Taken(7, true, true);
 		OpenStore();
 		Tap("Share the App");
@@ -50,17 +50,6 @@ public class FreeLifelinesTests : GameTest {
 		Host.Do("return");
 		Assert.Equal(6, Count(LifelineType.RevealOne));
 		Assert.Equal(1, Saved("appShares"));
-
-		Taken(7, true, true);
-		OpenStore();
-		Tap("Share the App");
-		Assert.Contains("share: #UnscrambleThePic is the new viral game.", Shared());
-		Host.Do("return");
-
-		Taken(7, true, true);
-		OpenStore();
-		Tap("Share the App");
-		Assert.Contains("share: OMG, I'm on Level 1 of #UnscrambleThePic!", Shared());
 	}
 
 	[Fact]

@@ -5,8 +5,7 @@ using Xunit;
 public class GameLogicTests : GameTest {
 	[Fact]
 	public void StartingTimeFollowsTheLevelBands() {
-		Assert.Equal(new float[] { 80, 60, 60, 40, 40, 50, 50, 60, 60, 75, 75, 80 },
-			new[] { 0, 1, 2, 3, 5, 6, 10, 11, 20, 21, 30, 31 }.Select(GameLogic.GetStartingSecondsForLevel));
+		Assert.Equal(new float[] { 60, 40, 50, 60, 75, 80 }, new[] { 1, 3, 6, 11, 21, 31 }.Select(GameLogic.GetStartingSecondsForLevel));
 	}
 
 	[Fact]

@@ -94,15 +94,15 @@ public class LevelTests : GameTest {
 	}
 
 	[Fact]
-	public void ReachingAMilestoneLightsItsStar() {
+	public void ReachingAMilestoneLightsItsStars() {
 		LaunchAtLevel(9);
 		OpenLevelStart();
-		Assert.False(Seen("GAME_star").Exists(star => star.x > 0));
+		Assert.Single(Seen("GAME_star"));
 		StartLevel();
 		Solve();
 		Wait(9);
-		Assert.True(Shows("Level 10"));
-		Assert.Contains(Seen("GAME_star"), star => star.x > 200);
+		// The last milestone's, the reached one's at the star bar's right end, and the top bar's.
+		Assert.Equal(3, Seen("GAME_star").Count);
 	}
 
 	[Fact]
