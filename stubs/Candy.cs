@@ -203,8 +203,7 @@ public class CandySliceButton : CandyTouchButton {
 	}
 }
 
-/// <summary>Only as far as the top bar uses it: it can be enabled and take touches.</summary>
-/// <summary>Only named in the top bar's checks: the game makes none.</summary>
+/// <summary>Only as far as the top bar uses it: it can be enabled and take touches; the game makes none.</summary>
 public abstract class CandyToggleButton : CandyTouchButton {
 	protected CandyToggleButton() : base(null) {
 	}
