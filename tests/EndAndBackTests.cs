@@ -35,8 +35,7 @@ public class EndAndBackTests : GameTest {
 	[Fact]
 	public void TheBackKeyClosesAPopupAndLeavesTheAppFromAnExitOnlyScene() {
 		OpenLevelStart();
-		Tap("Store");
-		Wait(1);
+		OpenStore();
 		Host.Do("back");
 		Assert.False(Shows("Free Lifelines"));
 		Assert.True(Shows("Your Lifelines:"));

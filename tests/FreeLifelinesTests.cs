@@ -17,12 +17,6 @@ public class FreeLifelinesTests : GameTest {
 		return Phone.said.FindLast(line => line.StartsWith("share: "));
 	}
 
-	static void OpenStore() {
-		Tap("Store");
-		Wait(1);
-		Assert.True(Shows("Free Lifelines"));
-	}
-
 	[Fact]
 	public void ALikePaysOnReturnAndIsNotOfferedAgain() {
 		Taken(1 | 2, true, false);
@@ -56,8 +50,7 @@ public class FreeLifelinesTests : GameTest {
 	public void ASharedGameShowsItsOwnScreen() {
 		Taken(7, true, true);
 		StartLevel();
-		Tap("Store");
-		Wait(1);
+		OpenStore();
 		Tap("Share the App");
 		Assert.Contains("share: Think you can unscramble this pic on #UnscrambleThePic!", Shared());
 		Assert.EndsWith("/Screenshot.png)", Shared());

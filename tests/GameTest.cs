@@ -75,6 +75,13 @@ public abstract class GameTest : IDisposable {
 		Wait(2);
 	}
 
+	/// <summary>The store button in the top bar: the store slides in with the free lifelines popup over it.</summary>
+	protected static void OpenStore() {
+		Tap("Store");
+		Wait(1);
+		Assert.True(Shows("Free Lifelines"));
+	}
+
 	/// <summary>From the level start screen into a level, through the countdown, until the tiles take touches.</summary>
 	protected static void StartLevel() {
 		Host.Tap(0, 0);
@@ -84,6 +91,11 @@ public abstract class GameTest : IDisposable {
 	/// <summary>The tiles on the screen, by name.</summary>
 	protected static List<FSeen> Tiles() {
 		return Futile.Seen().FindAll(item => item.name.StartsWith("pic"));
+	}
+
+	/// <summary>Where each tile is drawn, in the order of their names.</summary>
+	protected static string Layout() {
+		return string.Join(",", Tiles().OrderBy(tile => tile.name).Select(tile => tile.x + ":" + tile.y));
 	}
 
 	/// <summary>The centres of the grid's columns, left to right, and of its rows, top to bottom.</summary>

@@ -39,12 +39,12 @@ public class LifelineTests : GameTest {
 	[Fact]
 	public void SneakPeekShowsThePictureForASecondThenPutsTheTilesBack() {
 		PlayLevelFour();
-		string layout = string.Join(",", Tiles().OrderBy(tile => tile.name).Select(tile => tile.x + ":" + tile.y));
+		string layout = Layout();
 		Tap("Sneak\\nPeek");
 		Wait(0.3f);
 		Assert.Equal(9, CorrectTiles());
 		Wait(1.5f);
-		Assert.Equal(layout, string.Join(",", Tiles().OrderBy(tile => tile.name).Select(tile => tile.x + ":" + tile.y)));
+		Assert.Equal(layout, Layout());
 		Assert.Equal(3, Count(LifelineType.SneakPeek));
 	}
 

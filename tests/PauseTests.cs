@@ -4,10 +4,6 @@ using UnityEngine;
 using Xunit;
 
 public class PauseTests : GameTest {
-	static string Layout() {
-		return string.Join(",", Tiles().OrderBy(tile => tile.name).Select(tile => tile.x + ":" + tile.y));
-	}
-
 	[Fact]
 	public void ThePauseButtonStopsTheTimerAndCoversThePictureUntilResumed() {
 		OpenLevelStart();
@@ -43,8 +39,7 @@ public class PauseTests : GameTest {
 		OpenLevelStart();
 		StartLevel();
 		Wait(3);
-		Tap("Store");
-		Wait(1);
+		OpenStore();
 		float spent = CryptoPlayerPrefs.GetFloat("actualTimeSpent");
 		Host.Do("leave");
 		Host.Do("return");

@@ -19,8 +19,7 @@ public class StoreTests : GameTest {
 	void OpenStoreInGame() {
 		OpenLevelStart();
 		StartLevel();
-		Tap("Store");
-		Wait(1);
+		OpenStore();
 	}
 
 	[Fact]
@@ -29,8 +28,7 @@ public class StoreTests : GameTest {
 		StartLevel();
 		Tap("Reveal\\nOne");
 		Wait(1);
-		Tap("Store");
-		Wait(1);
+		OpenStore();
 		Assert.True(game.gameScene.isPaused);
 		foreach (string price in new[] { "$0.99", "$2.99", "$4.99", "$9.99", "$19.99" }) {
 			Assert.True(Shows(price), price);
@@ -47,8 +45,7 @@ public class StoreTests : GameTest {
 	[Fact]
 	public void TheStoreTakesTheTouchesThatLandOnItUntilItHasSlidOut() {
 		OpenLevelStart();
-		Tap("Store");
-		Wait(1);
+		OpenStore();
 		Host.Do("back");
 		Host.Tap(-300, 200);
 		Wait(4);
@@ -63,8 +60,7 @@ public class StoreTests : GameTest {
 	public void TheBannerShowsOutsideTheStoreUnlessTheSaveSaysNoAds() {
 		Assert.True(AdNetwork.isBannerShowing);
 		OpenLevelStart();
-		Tap("Store");
-		Wait(1);
+		OpenStore();
 		Assert.False(AdNetwork.isBannerShowing);
 		Host.Do("back");
 		Tap("X");
@@ -116,7 +112,7 @@ public class StoreTests : GameTest {
 		Billing.CompletePurchase(Explorer11.IAP_UNLIMITED);
 		Assert.Equal(999, Count(LifelineType.SkipLevel));
 		OpenStoreInGame();
-		Assert.Equal(4, Seen("\u221E").Count(item => item.y < -300));
+		Assert.Equal(new[] { "\u221E", "\u221E", "\u221E", "\u221E" }, StoreCounts());
 		Tap("X");
 		Tap("X");
 		Wait(1.5f);
