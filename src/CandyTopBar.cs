@@ -479,7 +479,7 @@ public class CandyTopBar : FContainer
 	private void SlideOutCompleted(AbstractGoTween abt)
 	{
 		// Adjust the Diamond Club button
-		if(_showDC == true && CandyDiamondClubScene.instance != null && CandyDiamondClubScene.instance.dcItems != null && CandyDiamondClubScene.instance.dcItems.Count > 0) {
+		if(_showDC == true && _dcButton != null && CandyDiamondClubScene.instance != null && CandyDiamondClubScene.instance.dcItems != null && CandyDiamondClubScene.instance.dcItems.Count > 0) {
 			_dcButton.alpha = 0.0f;
 			_dcButton.scale = 0.0f;
 			_dcSparkle.alpha = 0.0f;

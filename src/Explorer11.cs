@@ -488,7 +488,7 @@ public class Explorer11 : CandyBase {
 		}
 
 		topBar.ReplaceTitleText("Level " + currentLevel + (currentScore > 0 ? " (" + currentScore + ")" : string.Empty), _star.alpha == 1.0f ? _star.width * _star.scale / 2 + 10 : 0, 3, 0.85f, 0.0f);
-		_star.x = -(topBar.title.textRect.width / 2) - _star.width * _star.scale / 2;
+		_star.x = -(topBar.title.textRect.width * topBar.title.scale / 2) - _star.width * _star.scale / 2;
 		_star.y = topBar.title.y;
 		
 		topBar.RemoveChild(_pointsLabel);

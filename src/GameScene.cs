@@ -375,6 +375,8 @@ public class GameScene : CandyScene, FSingleTouchableInterface {
 	public override void HandleSlideInStarted(AbstractGoTween abt) {
 		_advanceReady = false;
 		_autoAdvance = false;
+		_currentDraggedSlice = null;
+		_dropSlice = null;
 		timeBar.EmptyBar();
 		
 		SetNewImageSlices();

@@ -182,6 +182,11 @@ public class StarProgressBar : FContainer
 			_markerGrave.isVisible = true;
 			_markerGrave.alpha = 1f;
 			_markerGraveLevel.text = highestLost.ToString();
+			l = _markerGraveLevel.textRect.width;
+			if(l > _maxMarkerLevelWidth)
+			{
+				_markerGraveLevel.scale = _markerLevelBaseScale * _maxMarkerLevelWidth / l;
+			}
 			_markerGraveLevel.x = _markerGrave.x - 4f;
 			_markerGraveLevel.isVisible = true;
 			_markerGraveLevel.alpha = 1f;

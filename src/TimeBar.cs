@@ -45,12 +45,12 @@ public class TimeBar : FContainer
 			_blackTimeCells[newIndex].scale = scale;
 			// This uses height, which is already set to the full bar height, so the bar is centred
 			// on the container origin.
-			_blackTimeCells[newIndex].y = newIndex * baseCellHeight * scale - height / 2.0f + baseCellHeight / 2.0f;
+			_blackTimeCells[newIndex].y = newIndex * baseCellHeight * scale - height / 2.0f + baseCellHeight * scale / 2.0f;
 			AddChild(_blackTimeCells[newIndex]);
 
 			_coloredTimeCells[newIndex] = new FSprite(coloredSpriteName);
 			_coloredTimeCells[newIndex].scale = scale;
-			_coloredTimeCells[newIndex].y = newIndex * baseCellHeight * scale - height / 2.0f + baseCellHeight / 2.0f;
+			_coloredTimeCells[newIndex].y = newIndex * baseCellHeight * scale - height / 2.0f + baseCellHeight * scale / 2.0f;
 			_coloredTimeCells[newIndex].alpha = 0.0f;
 			AddChild(_coloredTimeCells[newIndex]);
 		}
@@ -113,9 +113,9 @@ public class TimeBar : FContainer
 		if (direction > 0.0f)
 		{
 			// counting down
-			if (newCheck >= 0)
+			if (currentCheck >= 0)
 			{
-				for (int i=newCheck + 1; i<=currentCheck && i<_coloredTimeCells.Length; i++)
+				for (int i=Math.Max(newCheck + 1, 0); i<=currentCheck && i<_coloredTimeCells.Length; i++)
 				{
 					_coloredTimeCells[i].alpha = 0.0f;
 				}

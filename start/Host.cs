@@ -56,7 +56,7 @@ public static class Host {
 	}
 
 	/// <summary>A touch at a point of the printed screen (stage coordinates: the centre is 0, 0, y up).</summary>
-	static void Touch(TouchPhase phase, float x, float y) {
+	public static void Touch(TouchPhase phase, float x, float y) {
 		Engine.Touch(phase, x + SCREEN_WIDTH / 2.0f, y + SCREEN_HEIGHT / 2.0f);
 		Engine.Frame(1 / 30f);
 	}

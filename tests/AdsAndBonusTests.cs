@@ -77,6 +77,15 @@ public class AdsAndBonusTests : GameTest {
 	}
 
 	[Fact]
+	public void ARunStartedOfflineShowsNoDiamondButtonWhenTheTopBarSlidesOut() {
+		Phone.internet = false;
+		Launch();
+		OpenLevelStart();
+		Assert.True(Shows("tap anywhere to play!"));
+		Assert.False(Shows("cc-btnCurlPink"));
+	}
+
+	[Fact]
 	public void LeavingSchedulesANotificationThatPaysARevealOneWhenOpened() {
 		Host.Do("leave");
 		Assert.Equal("Don't give up yet!", Phone.notifications[0].title);

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using UnityEngine;
 using Xunit;
 
 public class LevelTests : GameTest {
@@ -58,6 +59,24 @@ public class LevelTests : GameTest {
 	}
 
 	[Fact]
+	public void ATileStillHeldWhenTheTimeRunsOutLeavesTheNextLevelDraggable() {
+		OpenLevelStart();
+		StartLevel();
+		FSeen held = Tiles()[0];
+		Host.Touch(TouchPhase.Began, held.x, held.y);
+		Wait(62);
+		Host.Touch(TouchPhase.Ended, held.x, held.y);
+		Wait(6);
+		Phone.Answer(0);
+		StartLevel();
+		string layout = Layout();
+		List<FSeen> tiles = Tiles();
+		Host.Drag(tiles[0].x, tiles[0].y, tiles[1].x, tiles[1].y);
+		Wait(0.5f);
+		Assert.NotEqual(layout, Layout());
+	}
+
+	[Fact]
 	public void ARevealedTileIsNeitherDraggedNorDroppedOn() {
 		LaunchAtLevel(4);
 		OpenLevelStart();
@@ -112,6 +131,7 @@ public class LevelTests : GameTest {
 		StartLevel();
 		Wait(50);
 		Assert.True(Shows("GAME_gameLoseGraphic"));
+		Assert.Equal(0, TimeCells());
 		Assert.Equal(6, Saved("levelCurrent"));
 		Wait(3);
 		Assert.True(Shows("You Lost!"));

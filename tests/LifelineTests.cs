@@ -29,6 +29,7 @@ public class LifelineTests : GameTest {
 		int correct = CorrectTiles();
 		Tap("Reveal\\nOne");
 		Wait(1);
+		Assert.True(FTouchManager.isEnabled);
 		Assert.True(CorrectTiles() > correct);
 		FSeen locked = Seen("GAME_revealedLock").Single();
 		string lockedTile = Tiles().Single(tile => tile.x == locked.x && tile.y == locked.y).name;
