@@ -156,7 +156,7 @@ public class Explorer11 : CandyBase {
 	public override void ConsumedSku(string sku) {
 		// Grant lifeline extras
 		if (sku == IAP_1 || sku == IAP_2 || sku == IAP_3 || sku == IAP_4) {
-			string[] tiers = ((Explorer11)instance).iapLifelineQuantities.Split(new char[] { ',' });
+			string[] tiers = iapLifelineQuantities.Split(new char[] { ',' });
 			string[] counts = new string[] { "0", "0", "0", "0" };
 			switch (sku) {
 			case IAP_1:
@@ -440,7 +440,7 @@ public class Explorer11 : CandyBase {
 	}
 	
 	private IEnumerator OpenStoreCoroutine() {
-		_showShare = (((DateTime.Now.ToFileTimeUtc() - CryptoPlayerPrefs.GetLong("lastUntargetedShare")) / 10000000) / 60) >= (CandyBase.instance as Explorer11).minutesBetweenShares;
+		_showShare = (((DateTime.Now.ToFileTimeUtc() - CryptoPlayerPrefs.GetLong("lastUntargetedShare")) / 10000000) / 60) >= minutesBetweenShares;
 		if (currentScene == gameScene) {
 			if (showShare) {
 				StopTimer();

@@ -575,7 +575,7 @@ public class GameScene : CandyScene, FSingleTouchableInterface {
 				int defaultColumn = Int32.Parse(defaultRowColumn[1]);
 				int newRow = Int32.Parse(newRowColumn[0]);
 				int newColumn = Int32.Parse(newRowColumn[1]);
-				bool isRevealed = ((Int32.Parse(sliceInfo[2]) == 1) ? true : false);
+				bool isRevealed = Int32.Parse(sliceInfo[2]) == 1;
 				
 				_slices[defaultRow,defaultColumn].positionRow = newRow;
 				_slices[defaultRow,defaultColumn].positionColumn = newColumn;

@@ -130,7 +130,7 @@ public class LevelStartAndResultScene : CandyScene
         // The alert shows only when the semaphore is initialised, no king is active, and the
         // highest beaten level has reached levelsBeforeKingsCourt. A missing key fails the HasKey
         // check, so GetInt never supplies a default here.
-        if (CandyBase.instance.semaphore != null && CandyBase.instance.semaphore.isInited && !CandyBase.instance.semaphore.kingsCourt.hasActiveKing && Convert.ToBoolean(CryptoPlayerPrefs.HasKey("levelHighestBeaten")) && (CandyBase.instance.levelsBeforeKingsCourt <= CryptoPlayerPrefs.GetInt("levelHighestBeaten")))
+        if (CandyBase.instance.semaphore != null && CandyBase.instance.semaphore.isInited && !CandyBase.instance.semaphore.kingsCourt.hasActiveKing && CryptoPlayerPrefs.HasKey("levelHighestBeaten") && (CandyBase.instance.levelsBeforeKingsCourt <= CryptoPlayerPrefs.GetInt("levelHighestBeaten")))
         {
             CandyBase.instance.semaphore.kingsCourt.ShowActiveCourtisanAlert(CryptoPlayerPrefs.GetInt(LifelineButton.LifelineTypeName(LifelineType.RevealOne) + "COUNT"));
         }

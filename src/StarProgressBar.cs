@@ -158,7 +158,7 @@ public class StarProgressBar : FContainer
 		// With isFail the bar starts from the level last started, not levelFrom. Example:
 		// leftLevel 10, rightLevel 20, started 14 gives percent 0.4, width 212. Equal milestones
 		// would divide by zero.
-		float percent = (float)((isFail ? highestStarted : levelFrom) - leftLevel)/(float)(rightLevel - leftLevel);
+		float percent = (float)((isFail ? highestStarted : levelFrom) - leftLevel)/(rightLevel - leftLevel);
 		_barFill.width = _totalBarWidth * percent;
 		// FRepeatSprite is centred, so shifting by half the missing width keeps its left edge
 		// pinned at -_totalBarWidth/2. Width 212 gives x -159.
@@ -269,7 +269,7 @@ public class StarProgressBar : FContainer
 			float progressDuration = 0.5f;
 			GoTweenConfig barFill1 = new GoTweenConfig()
 				.setDelay(0)
-					.floatProp("width",isFail && leftLevel==1 ? 0 : (1.0f / (float)(rightLevel - leftLevel)) * _totalBarWidth ,!isFail)
+					.floatProp("width",isFail && leftLevel==1 ? 0 : (1.0f / (rightLevel - leftLevel)) * _totalBarWidth ,!isFail)
 					.setEaseType(GoEaseType.QuadInOut);
 			GoTween barTween1 = new GoTween(_barFill,progressDuration,barFill1);
 			tg.insert(0,barTween1);
