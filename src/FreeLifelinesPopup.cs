@@ -466,13 +466,11 @@ public class FreeLifelinesPopup : CandyPopup
     
     void HandleWatchVideoSignalRelease(CandyPopupItemButton button)
     {
-        {
-			// This subscribes for a single result. FreeAdWatched unsubscribes again, so each tap
-			// gets exactly one callback.
-			CandyBase.instance.SignalIncentivizedAdWatched += FreeAdWatched;
-            CandyBase.instance.willShowAd = true;
-			CandyBase.instance.ShowVideoAd(true);
-        }
+		// This subscribes for a single result. FreeAdWatched unsubscribes again, so each tap
+		// gets exactly one callback.
+		CandyBase.instance.SignalIncentivizedAdWatched += FreeAdWatched;
+        CandyBase.instance.willShowAd = true;
+		CandyBase.instance.ShowVideoAd(true);
 	}
 	    
     /// <summary>
@@ -499,9 +497,8 @@ public class FreeLifelinesPopup : CandyPopup
 		{
 			CandyBase.LogFlurryEvent("Magic - Video Watched (Free)");
     		CandySoundManager.PlaySound(((Explorer11)CandyBase.instance).lifelineSound.name, 1f);
-    		int lifelineCount = ((Explorer11)CandyBase.instance).lifelineCountForWatchVideo;
     		LifelineType lifelineType = ((Explorer11)CandyBase.instance).lifelineTypeForWatchVideo;
-    		((Explorer11)CandyBase.instance).gameScene.SaveLifeline(lifelineType, CryptoPlayerPrefs.GetInt(LifelineButton.LifelineTypeName(lifelineType) + "COUNT") + lifelineCount);
+    		((Explorer11)CandyBase.instance).gameScene.SaveLifeline(lifelineType, CryptoPlayerPrefs.GetInt(LifelineButton.LifelineTypeName(lifelineType) + "COUNT") + lifelineCountForWatchVideo);
     		((Explorer11)CandyBase.instance).storeScene.UpdateLifelineButtonCount(lifelineType);
     		((Explorer11)CandyBase.instance).gameScene.UpdateLifelineButtonCount(lifelineType);
 	    	// The plural suffix is dropped only for exactly 1. For example, 3 gives "3 ...

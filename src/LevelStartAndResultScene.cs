@@ -675,10 +675,9 @@ public class LevelStartAndResultScene : CandyScene
     {
         if (confirmed)
         {
-            string myStoreURL = string.Empty;
             // The suffix chooses whichever game is missing, with explorer1 offered first, matching
             // the title picked in NextAppAlert.
-            myStoreURL = "market://details?id=com.pelranor.explorer";
+            string myStoreURL = "market://details?id=com.pelranor.explorer";
 
             if (_userHasX1)
             {
