@@ -350,10 +350,10 @@ public class CandyTopBar : FContainer
 		// The tween is relative. An on-screen bar moves up by height - yAdjust, and one already
 		// above halfHeight moves by 0. For example, with halfHeight 320, height 80 and yAdjust 0,
 		// y goes from 280 to 360, and a second call leaves it at 360.
-		GoTweenConfig tweenConfigOutX = new GoTweenConfig().setDelay(0.0f).floatProp("y", y > Futile.screen.halfHeight ? 0.0f : this.height - _yAdjust, true).setEaseType(CandyScene.slideEaseType);
-		tweenConfigOutX.onComplete(SlideOutCompleted);
+		GoTweenConfig tweenConfigOutY = new GoTweenConfig().setDelay(0.0f).floatProp("y", y > Futile.screen.halfHeight ? 0.0f : this.height - _yAdjust, true).setEaseType(CandyScene.slideEaseType);
+		tweenConfigOutY.onComplete(SlideOutCompleted);
 		
-		Go.to(this, duration, tweenConfigOutX);
+		Go.to(this, duration, tweenConfigOutY);
 	}
 	
 	public void AddButton(CandyButton button, CandyTopBarButtonAlignment alignment) 
@@ -553,11 +553,11 @@ public class CandyTopBar : FContainer
 		
 		// A relative move of the same size as SlideOut, downward. It has no position check, so
 		// each call moves the bar again and should alternate with SlideOut.
-		GoTweenConfig tweenConfigInX = new GoTweenConfig().setDelay(0.0f).floatProp("y", -this.height + _yAdjust, true).setEaseType(CandyScene.slideEaseType);
-		tweenConfigInX.onBegin(SlideInStarted);
-		tweenConfigInX.onComplete(SlideInCompleted);
+		GoTweenConfig tweenConfigInY = new GoTweenConfig().setDelay(0.0f).floatProp("y", -this.height + _yAdjust, true).setEaseType(CandyScene.slideEaseType);
+		tweenConfigInY.onBegin(SlideInStarted);
+		tweenConfigInY.onComplete(SlideInCompleted);
 		
-		Go.to(this, duration, tweenConfigInX);
+		Go.to(this, duration, tweenConfigInY);
 	}
 	
 	private void SlideInStarted(AbstractGoTween abt)

@@ -400,8 +400,8 @@ public class FreeLifelinesPopup : CandyPopup
 		{
     		// This picks marketing image 1 to 3 from the same count. For example, appShares 5
     		// gives 5 % 3 + 1 = 3.
-    		int randomInt = appShares % 3 + 1;
-    		CompositeMarketingImageFor(levelCurrent, randomInt);
+    		int marketingImageIndex = appShares % 3 + 1;
+    		CompositeMarketingImageFor(levelCurrent, marketingImageIndex);
 			screenShotUri = androidUri.CallStatic<AndroidJavaObject>(
 				"parse",
 				"file://" + Application.persistentDataPath + "/Shareshot.png");

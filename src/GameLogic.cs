@@ -609,7 +609,7 @@ public class GameLogic
 		int[] grid = new int[2];
 
 		//Hacks to get the picture and array in compliance (frames on pics, etc)
-		int caseCheck = GetNumFrameReferencesForPic(GetPicForLevel(level));
+		int numFrames = GetNumFrameReferencesForPic(GetPicForLevel(level));
 		
 		// This switch is on the level, while the comments name the picture that level shows. Level
 		// 3 shows picture 4 under GetPicForLevel, and level 4 shows picture 3, so the names here
@@ -704,17 +704,17 @@ public class GameLogic
 			// A count of 0 gives 4 and 3, and a count of 1 or 2 gives 4 and 4. Any other count
 			// matches no branch and leaves both entries at 0, so a new frame count needs a branch
 			// here too.
-			if (caseCheck == 0)
+			if (numFrames == 0)
 			{
 				grid[0] = 4;
 				grid[1] = 3;
 			}
-			else if (caseCheck == 1)
+			else if (numFrames == 1)
 			{
 				grid[0] = 4;
 				grid[1] = 4;
 			}
-			else if (caseCheck == 2)
+			else if (numFrames == 2)
 			{
 				grid[0] = 4;
 				grid[1] = 4;
