@@ -453,7 +453,7 @@ public class Explorer11 : CandyBase {
 		else {
 			freeLifelinesPopup.inGameScreenshot = false;
 		}
-		storeScene.SlideIn(CandySlideDirection.Up, true, 0.6f);
+		storeScene.SlideIn(CandySlideDirection.Up, true, StoreScene.slideDuration);
 	}
 	
 	private IEnumerator StartGame() {
