@@ -113,12 +113,9 @@ public class TimeBar : FContainer
 		if (direction > 0.0f)
 		{
 			// counting down
-			if (currentCheck >= 0)
+			for (int i=Math.Max(newCheck + 1, 0); i<=currentCheck && i<_coloredTimeCells.Length; i++)
 			{
-				for (int i=Math.Max(newCheck + 1, 0); i<=currentCheck && i<_coloredTimeCells.Length; i++)
-				{
-					_coloredTimeCells[i].alpha = 0.0f;
-				}
+				_coloredTimeCells[i].alpha = 0.0f;
 			}
 		}
 		else if (direction < 0.0f)
